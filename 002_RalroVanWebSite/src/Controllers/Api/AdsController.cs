@@ -57,16 +57,15 @@ public class AdsController : ControllerBase
         {
             if (request.MaxPrice != null)
             {
-                // The range filter applies only when MaxPrice is set, and MinPrice is compared as
-                // given.
-                query = query.Where(c => c.Price >=request.MinPrice && c.Price <=request.MaxPrice);
+                // The range filter applies only when MaxPrice is set; a missing MinPrice counts as 0.
+                query = query.Where(c => c.Price >=(request.MinPrice ?? 0) && c.Price <=request.MaxPrice);
             }
         }
         if (request.MaxOperation != null)
         {
             if (request.MaxOperation != null)
             {
-                query = query.Where(c => c.Operation >= request.MinOperation && c.Operation <=request.MaxOperation);
+                query = query.Where(c => c.Operation >= (request.MinOperation ?? 0) && c.Operation <=request.MaxOperation);
             }
         }
         if (request.MaxYearOfCarProduction != null)
@@ -75,7 +74,7 @@ public class AdsController : ControllerBase
             {
                 // Year filtering reads CarYear through the YearOfConstruction navigation, which is
                 // included above.
-                query = query.Where(c => c.YearOfConstruction.CarYear >= request.MinYearOfCarProduction &&
+                query = query.Where(c => c.YearOfConstruction.CarYear >= (request.MinYearOfCarProduction ?? 0) &&
                                          c.YearOfConstruction.CarYear <= request.MaxYearOfCarProduction);
             }
         }
@@ -90,10 +89,10 @@ public class AdsController : ControllerBase
                 query=query.OrderBy(c=>c.CreatedDate).AsQueryable();
                 break;
             case SortType.TheCheapest:
-                query=query.OrderByDescending(c=>c.Price).AsQueryable();
+                query=query.OrderBy(c=>c.Price).AsQueryable();
                 break;
             case SortType.TheMostExpensive:
-                query=query.OrderBy(c=>c.Price).AsQueryable();
+                query=query.OrderByDescending(c=>c.Price).AsQueryable();
                 break;
         }
         
@@ -109,7 +108,7 @@ public class AdsController : ControllerBase
                 City = c.City.Name,
                 Id = c.Id,
                 Operation = c.Operation,
-                Image =$"{Request.Scheme}://{Request.Host}/Media/Ads/"+ c.Images.First(ad=>ad.IsDefaultImage).ImageName,
+                Image =$"{Request.Scheme}://{Request.Host}/Media/Ads/"+ (c.Images.FirstOrDefault(ad=>ad.IsDefaultImage)?.ImageName ?? "default.png"),
                 Title = c.Title,
                 DefType = c.DefType.ToString(),
             }).ToList(),
@@ -146,23 +145,23 @@ public class AdsController : ControllerBase
     [HttpGet]
     public async Task<ActionResult> GetLastAd()
     {
-        // GetFeatureImageSrc runs inside the final projection, so it issues one AdImages query per
-        // returned ad.
-        var res=await _context.Ads.Include(c => c.Images).Include(c=>c.ModelDiversity).ThenInclude(c=>c.Cars)
+        // The ads are loaded first and projected in memory, where GetFeatureImageSrc issues one
+        // AdImages query per returned ad.
+        var res=(await _context.Ads.Include(c => c.Images).Include(c=>c.ModelDiversity).ThenInclude(c=>c.Cars)
             .Include(c=>c.City).Where(c=>c.AdStatus == AdStatus.Approved).OrderByDescending(c=>c.CreatedDate)
-            .Select(c => new AdApiViewModel
+            .ToListAsync()).Select(c => new AdApiViewModel
             {
                 Title = c.Title,
                 Image = GetFeatureImageSrc(c.Id),
                 DocType = c.DocType,
-                ModelName = c.ModelDiversity.Cars!.Name,
+                ModelName = c.ModelDiversity.Cars?.Name,
                 City = c.City!.Name,
                 IsConfidential = c.Price == 1,
                 Id = c.Id,
                 Operation = c.Operation, 
                 CreatedDate = c.CreatedDate,
                 Price = c.Price,
-            }).ToListAsync();
+            }).ToList();
         if (res==null)
         {
             return NotFound();

@@ -4,7 +4,6 @@ using RalroVan.Domain.Entities.CarRequests;
 using RalroVan.Domain.Entities.Orders;
 using RalroVan.Domain.Entities.User;
 using RalroVan.Domain.ViewModels.CarRequest;
-using RalroVan.Application.Handlers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
