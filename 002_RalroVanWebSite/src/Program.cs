@@ -1,3 +1,4 @@
+using System.Net;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using RalroVan.Application.Interfaces.Context;
@@ -6,6 +7,7 @@ using RalroVan.Application.Services.SmSSender;
 using RalroVan.Common.Services.SaveFile;
 using RalroVan.Domain.Entities.User;
 using RalroVan.Persistence.Context;
+using RalroVan.WebSite;
 
 var builder = WebApplication.CreateBuilder(args);
 
@@ -16,6 +18,16 @@ builder.Services.AddScoped<ISaveFileService, SaveFileService>();
 builder.Services.AddScoped<IPaymentGatewayService, PaymentGatewayService>();
 builder.Services.AddScoped<ISmsService, SmsService>();
 builder.Services.AddHttpClient();
+var outsideHostsUrl = builder.Configuration["OutsideHostsUrl"];
+if (!string.IsNullOrEmpty(outsideHostsUrl))
+{
+    var baseUrl = new Uri(outsideHostsUrl);
+    builder.Services.ConfigureHttpClientDefaults(http => http.AddHttpMessageHandler(() => new OutsideHostsHandler(baseUrl)));
+    foreach (var host in OutsideHostsHandler.Hosts)
+    {
+        WebRequest.RegisterPrefix("https://" + host, new OutsideHostsHandler(baseUrl));
+    }
+}
 builder.Services.AddIdentityApiEndpoints<UserApp>().AddEntityFrameworkStores<DataBaseContext>();
 // The API controllers ask for the scheme "Bearer": it hands on to Identity's bearer tokens.
 builder.Services.AddAuthentication()

@@ -7,6 +7,7 @@ using RalroVan.Domain.Entities.CarFilter;
 using RalroVan.Domain.Entities.Cars;
 using RalroVan.Domain.Entities.GeographicalInformation;
 using RalroVan.Persistence.Context;
+using RalroVan.Stubs;
 
 namespace RalroVan.Tests;
 
@@ -63,5 +64,28 @@ public class AppFactory : WebApplicationFactory<Program>
     {
         Assert.True(response.IsSuccessStatusCode, $"{(int)response.StatusCode} {await response.Content.ReadAsStringAsync()}");
         return await response.Content.ReadFromJsonAsync<JsonElement>();
+    }
+}
+
+/// <summary>
+/// The program with OutsideHostsUrl pointed at the stand-in server, which is started once for the
+/// whole run: the program registers its WebRequest prefixes for the process.
+/// </summary>
+public class StandInsFactory : AppFactory
+{
+    public static readonly string LogFile = Path.GetTempFileName();
+    private static readonly string Url = StartStandIns();
+
+    private static string StartStandIns()
+    {
+        var app = StubServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--LogFile", LogFile });
+        app.StartAsync().GetAwaiter().GetResult();
+        return app.Urls.First();
+    }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        base.ConfigureWebHost(builder);
+        builder.UseSetting("OutsideHostsUrl", Url);
     }
 }

@@ -90,6 +90,7 @@ public class PriceController : ControllerBase
 
                 model.CarPriceItems.Add(carMainItem);
             }
+            await _context.SaveChangesAsync();
             _carPrices.Add(model);
         }
         _creaDateTime = DateTime.Now;
