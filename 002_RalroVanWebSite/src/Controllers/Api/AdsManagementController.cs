@@ -57,7 +57,7 @@ namespace RalroVan.WebSite.Controllers.Api
                         AdType = c.AdType,
                         CreatedTime = c.CreatedDate,
                         FeatureImage = Request.Scheme + "://" + Request.Host + "/Media/Ads/" +
-                                       c.Images.FirstOrDefault(a => a.IsDefaultImage)!.ImageName ?? "default.png",
+                                       (c.Images.FirstOrDefault(a => a.IsDefaultImage)!.ImageName ?? "default.png"),
                         Price = c.Price,
                         operation = c.Operation,
                         AdStatus = c.AdStatus
@@ -323,7 +323,7 @@ namespace RalroVan.WebSite.Controllers.Api
 
             var images = _context.AdImages.Where(c => c.AdId == ad.Id).ToList();
 
-            _saveFileService.DeleteFIle(images.Select(c => c.ImageName).ToList(), "Ad");
+            _saveFileService.DeleteFIle(images.Select(c => c.ImageName).ToList(), "Ads");
             _context.AdImages.RemoveRange(images);
 
             _context.Ads.Remove(ad);
@@ -351,7 +351,7 @@ namespace RalroVan.WebSite.Controllers.Api
                 });
             }
 
-            _saveFileService.DeleteFIle(ad.ImageName, "Ad");
+            _saveFileService.DeleteFIle(ad.ImageName, "Ads");
             _context.AdImages.Remove(ad);
             await _context.SaveChangesAsync();
             return Ok(new ResultDto()

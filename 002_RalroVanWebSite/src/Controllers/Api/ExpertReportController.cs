@@ -48,7 +48,7 @@ namespace RalroVan.WebSite.Controllers.Api
                     FullName = request.FullName,
                     ModelDiversityId = request.ModelDiversityId,
                     PhoneNumber = request.PhoneNumber,
-                    UserAppId = User.Claims.Last().Value,
+                    UserAppId = Common.Utils.GetUserId(User),
                     ModelId = request.ModelId
                 });
                 _context.SaveChanges();

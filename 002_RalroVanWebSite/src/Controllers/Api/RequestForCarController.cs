@@ -94,7 +94,7 @@ namespace RalroVan.WebSite.Controllers.Api
                     CreatedDate = DateTime.Now,
                     OperationCount = request.OperationCount,
                     ModelDiversityId = request.ModelDiversityId,
-                    UserId = User.Claims.Last().Value,
+                    UserId = Utils.GetUserId(User),
                     PhoneNumber = request.PhoneNumber,
                     SellPackageId = request.SellPackageId,
                     ModelId = request.ModelId,
