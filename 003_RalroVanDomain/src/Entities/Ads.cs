@@ -53,11 +53,17 @@ public class AdCategory
 
 public enum AdStatus
 {
-    AwaitingPayment,
-    FirstSubmitted,
+    /// <summary>
+    /// Waiting for the admin's review: a posted ad (AwaitingPayment) or an edited one (FirstSubmitted).
+    /// </summary>
     NotConfirmed,
-    Pending,
+    AwaitingPayment = NotConfirmed,
+    FirstSubmitted = NotConfirmed,
+    /// <summary>
+    /// Activated by the admin (Pending), and so listed publicly.
+    /// </summary>
     Approved,
+    Pending = Approved,
     Problem
 }
 

@@ -63,7 +63,10 @@ public class AdApiViewModel
     public DateTime CreatedTime { get; set; }
 }
 
-public class CreateAdRequest
+/// <summary>
+/// The fields an ad is posted and edited with.
+/// </summary>
+public class AdRequest
 {
     public string Title { get; set; }
     public string Description { get; set; }
@@ -74,11 +77,15 @@ public class CreateAdRequest
     public string DocStatus { get; set; }
     public string DocType { get; set; }
     public DefType DefType { get; set; }
-    public int AdCategoryId { get; set; }
     public int CityId { get; set; }
     public int ModelId { get; set; }
     public int ModelDiversityId { get; set; }
     public int YearOfConstruction { get; set; }
+}
+
+public class CreateAdRequest : AdRequest
+{
+    public int AdCategoryId { get; set; }
     public string ExpertUserId { get; set; }
     public List<CreateAdImage> Images { get; set; } = new();
 }
@@ -90,22 +97,9 @@ public class CreateAdImage
     public int Order { get; set; }
 }
 
-public class EditAdRequest
+public class EditAdRequest : AdRequest
 {
     public int Id { get; set; }
-    public string Title { get; set; }
-    public string Description { get; set; }
-    public long Price { get; set; }
-    public int operation { get; set; }
-    public string Color { get; set; }
-    public string Insurance { get; set; }
-    public string DocStatus { get; set; }
-    public string DocType { get; set; }
-    public DefType DefType { get; set; }
-    public int CityId { get; set; }
-    public int ModelId { get; set; }
-    public int ModelDiversityId { get; set; }
-    public int YearOfConstruction { get; set; }
     public List<EditAdImage> Images { get; set; } = new();
 }
 
