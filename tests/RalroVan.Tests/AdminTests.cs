@@ -19,7 +19,6 @@ public class AdminTests : IClassFixture<AdminTests.Data>
             {
                 db.AdCategories.Add(new AdCategory { Name = "Car" });
                 db.CooperationTypes.Add(new CooperationType { Name = "Expert" });
-                return 0;
             });
         }
     }

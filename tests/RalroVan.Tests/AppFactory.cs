@@ -24,6 +24,8 @@ public class AppFactory : WebApplicationFactory<Program>
         builder.UseWebRoot(Root);
     }
 
+    public void Db(Action<DataBaseContext> work) => Db(db => { work(db); return 0; });
+
     public T Db<T>(Func<DataBaseContext, T> work)
     {
         using var scope = Services.CreateScope();
@@ -56,7 +58,6 @@ public class AppFactory : WebApplicationFactory<Program>
                 new ModelDiversity { CarTypeName = "Type 2", CarYearId = 1, Cars = new Car { Name = "206 Type 2", Title = "Peugeot 206", BrandId = 1, ModelId = 1, BodyTypeEnglish = "hatchback", Price = 500_000_000 } },
                 new ModelDiversity { CarTypeName = "SX", CarYearId = 2, Cars = new Car { Name = "Tiba SX", Title = "Saipa Tiba", BrandId = 2, ModelId = 2, BodyTypeEnglish = "sedan", Price = 400_000_000 } },
                 new ModelDiversity { CarTypeName = "No car", CarYearId = 2 });
-            return 0;
         });
     }
 

@@ -29,7 +29,6 @@ public class PublicApiTests : IClassFixture<PublicApiTests.Data>
                 db.Categories.AddRange(new ProductCategory { Name = "Oil" }, new ProductCategory { Name = "Tyres" });
                 db.Products.AddRange(new Product { Name = "Engine oil" }, new Product { Name = "Tyre 185" });
                 db.CooperationTypes.AddRange(new CooperationType { Name = "Expert" }, new CooperationType { Name = "Agent" });
-                return 0;
             });
         }
 

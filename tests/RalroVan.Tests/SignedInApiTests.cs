@@ -25,7 +25,6 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
                 db.AdCategories.Add(new AdCategory { Name = "Car" });
                 db.Products.AddRange(new Product { Name = "Engine oil" }, new Product { Name = "Tyre 185" });
                 db.Units.Add(new Unit { BuyRequest = 10 });
-                return 0;
             });
         }
     }
