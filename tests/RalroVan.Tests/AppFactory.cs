@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.AspNetCore.Hosting;
@@ -55,10 +57,23 @@ public class AppFactory : WebApplicationFactory<Program>
                 new YearOfConstruction { CarYear = 1400, ModelId = 2 });
             db.SaveChanges();
             db.ModelDiversities.AddRange(
-                new ModelDiversity { CarTypeName = "Type 2", CarYearId = 1, Cars = new Car { Name = "206 Type 2", Title = "Peugeot 206", BrandId = 1, ModelId = 1, BodyTypeEnglish = "hatchback", Price = 500_000_000 } },
-                new ModelDiversity { CarTypeName = "SX", CarYearId = 2, Cars = new Car { Name = "Tiba SX", Title = "Saipa Tiba", BrandId = 2, ModelId = 2, BodyTypeEnglish = "sedan", Price = 400_000_000 } },
+                new ModelDiversity { CarTypeName = "Type 2", CarYearId = 1, Cars = new Car { Name = "206 Type 2", Title = "Peugeot 206", BrandId = 1, ModelId = 1, BodyTypeEnglish = "hatchback", Price = 500_000_000, DefType = DefType.TwoWheelDrive, Year = 1397 } },
+                new ModelDiversity { CarTypeName = "SX", CarYearId = 2, Cars = new Car { Name = "Tiba SX", Title = "Saipa Tiba", BrandId = 2, ModelId = 2, BodyTypeEnglish = "sedan", Price = 400_000_000, Year = 1400 } },
                 new ModelDiversity { CarTypeName = "No car", CarYearId = 2 });
         });
+    }
+
+    /// <summary>
+    /// A client of a new user, signed up and in through Identity's endpoints.
+    /// </summary>
+    public async Task<HttpClient> SignedIn()
+    {
+        var client = CreateClient();
+        var account = new { email = $"{Guid.NewGuid():N}@example.com", password = "Passw0rd!" };
+        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/register", account)).StatusCode);
+        var login = await Json(await client.PostAsJsonAsync("/login", account));
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("accessToken").GetString());
+        return client;
     }
 
     public static async Task<JsonElement> Json(HttpResponseMessage response)

@@ -33,7 +33,8 @@ public class OutsideHostsTests : IClassFixture<StandInsFactory>
             item.GetProperty("model").GetString(), item.GetProperty("date").GetString(), item.GetProperty("price").GetString(),
             item.GetProperty("pricePercent").GetString(), item.GetProperty("priceStatus").GetString()));
 
-        Assert.Equal(HttpStatusCode.OK, (await _client.GetAsync("/rm-cache")).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await _client.GetAsync("/rm-cache")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await (await _app.SignedIn()).GetAsync("/rm-cache")).StatusCode);
         Assert.Equal(0, (await AppFactory.Json(await _client.GetAsync("api/Price/GetCarPirce"))).GetArrayLength());
     }
 
@@ -48,7 +49,7 @@ public class OutsideHostsTests : IClassFixture<StandInsFactory>
         Assert.Equal(("Saipa Tiba", "EX", "430,000,000"), (other.GetProperty("name").GetString(), other.GetProperty("typeName").GetString(), other.GetProperty("price").GetString()));
 
         var unknown = await _client.GetAsync("api/CalculateCarPrice/ShowPrice?Brand=Saipa&Model=Pride&Year=1390&TypeId=1");
-        Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
     }
 
     [Fact]
@@ -60,7 +61,7 @@ public class OutsideHostsTests : IClassFixture<StandInsFactory>
         await sms.SendPattern("09124445566", "code-8812");
         var log = File.ReadAllText(StandInsFactory.LogFile);
         Assert.Contains("sms send from +983000000000 to 09121112233: Your ad is live", log);
-        Assert.Contains("sms pattern 09124445566 from YOUR_PATTERN_CODE to +983000000000: [{\"varName\":\"code-8812\"}]", log);
+        Assert.Contains("sms pattern YOUR_PATTERN_CODE from +983000000000 to 09124445566: [{\"varName\":\"code-8812\"}]", log);
     }
 
     [Fact]

@@ -26,8 +26,8 @@ public class PublicApiTests : IClassFixture<PublicApiTests.Data>
                     NewAd("Cheap Tiba", 300, 50_000, 2, AdStatus.Approved, 2),
                     NewAd("Pricey 206", 900, 20_000, 1, AdStatus.Approved, 3),
                     NewAd("Waiting 206", 100, 1, 1, AdStatus.Problem, 4));
-                db.Categories.AddRange(new ProductCategory { Name = "Oil" }, new ProductCategory { Name = "Tyres" });
-                db.Products.AddRange(new Product { Name = "Engine oil" }, new Product { Name = "Tyre 185" });
+                db.Categories.AddRange(new ProductCategory { Name = "Oil", Slug = "oil" }, new ProductCategory { Name = "Tyres", Slug = "tyres" });
+                db.Products.AddRange(new Product { Name = "Engine oil", CategoryId = 1 }, new Product { Name = "Tyre 185", CategoryId = 2 });
                 db.CooperationTypes.AddRange(new CooperationType { Name = "Expert" }, new CooperationType { Name = "Agent" });
             });
         }
@@ -66,8 +66,9 @@ public class PublicApiTests : IClassFixture<PublicApiTests.Data>
     }
 
     [Fact]
-    public async Task GetAds_sorts_by_price_both_ways()
+    public async Task GetAds_sorts_by_price_both_ways_and_by_date()
     {
+        Assert.Equal(new[] { "Pricey 206", "Cheap Tiba", "Clean 206" }, Titles((await Get("api/Ads/GetAds?Sort=LastTimeAdded")).GetProperty("data")));
         Assert.Equal(new[] { "Cheap Tiba", "Clean 206", "Pricey 206" }, Titles((await Get("api/Ads/GetAds?Sort=TheCheapest")).GetProperty("data")));
         Assert.Equal(new[] { "Pricey 206", "Clean 206", "Cheap Tiba" }, Titles((await Get("api/Ads/GetAds?Sort=TheMostExpensive")).GetProperty("data")));
     }
@@ -132,6 +133,8 @@ public class PublicApiTests : IClassFixture<PublicApiTests.Data>
         Assert.Equal(0, (await Get("api/ChoseCar/GetCar?brandId=1&query=Tiba")).GetArrayLength());
         var found = await Get("api/ChoseCar/SearchCar?minPrice=450000000&maxPrice=600000000&type=hatchback");
         Assert.Equal("206 Type 2", found.EnumerateArray().Single().GetProperty("name").GetString());
+        Assert.Equal("Tiba SX", (await Get("api/ChoseCar/SearchCar?year=1400"))[0].GetProperty("name").GetString());
+        Assert.Equal("206 Type 2", (await Get("api/ChoseCar/SearchCar?type=hatchback&defType=TwoWheelDrive"))[0].GetProperty("name").GetString());
     }
 
     [Fact]
@@ -148,5 +151,6 @@ public class PublicApiTests : IClassFixture<PublicApiTests.Data>
     {
         Assert.Equal(2, (await Get("api/Product/GetProductCategories")).GetArrayLength());
         Assert.Equal(new[] { "Tyre 185" }, (await Get("api/Product/GetProducts?query=Tyre")).EnumerateArray().Select(c => c.GetProperty("name").GetString()));
+        Assert.Equal("Tyre 185", (await Get("api/Product/GetProducts?categorySlug=tyres")).EnumerateArray().Single().GetProperty("name").GetString());
     }
 }

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
@@ -23,7 +22,8 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
             Db(db =>
             {
                 db.AdCategories.Add(new AdCategory { Name = "Car" });
-                db.Products.AddRange(new Product { Name = "Engine oil" }, new Product { Name = "Tyre 185" });
+                var shop = new ProductCategory { Name = "Shop" };
+                db.Products.AddRange(new Product { Name = "Engine oil", Category = shop }, new Product { Name = "Tyre 185", Category = shop });
                 db.Units.Add(new Unit { BuyRequest = 10 });
             });
         }
@@ -36,15 +36,7 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
         _app = app;
     }
 
-    private async Task<HttpClient> SignedIn()
-    {
-        var client = _app.CreateClient();
-        var account = new { email = $"{Guid.NewGuid():N}@example.com", password = "Passw0rd!" };
-        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/register", account)).StatusCode);
-        var login = await AppFactory.Json(await client.PostAsJsonAsync("/login", account));
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("accessToken").GetString());
-        return client;
-    }
+    private Task<HttpClient> SignedIn() => _app.SignedIn();
 
     private static async Task<JsonElement> Post(HttpClient client, string url, object body = null) =>
         await AppFactory.Json(await client.PostAsync(url, body == null ? null : JsonContent.Create(body)));
@@ -53,7 +45,7 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
     {
         var form = new MultipartFormDataContent();
         foreach (var (name, value) in new[] { ("Title", title), ("Price", "420"), ("operation", "15000"), ("AdCategoryId", "1"), ("CityId", "2"),
-                     ("ModelId", "2"), ("ModelDiversityId", "2"), ("YearOfConstruction", "2"), ("Images[0].IsDefaultImage", "true"), ("Images[1].Order", "1") })
+                     ("ModelId", "2"), ("ModelDiversityId", "2"), ("YearOfConstruction", "2"), ("DocStatus", "Clear"), ("DocType", "Single"), ("Images[0].IsDefaultImage", "true"), ("Images[1].Order", "1") })
             form.Add(new StringContent(value), name);
         form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "Images[0].ImageName", "front.jpg");
         form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "Images[1].ImageName", "back.png");
@@ -93,6 +85,7 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
         var ads = await AppFactory.Json(await client.GetAsync("api/AdsManagement/GetAds"));
         Assert.Equal("http://localhost/Media/Ads/default.png", ads.EnumerateArray().Single().GetProperty("featureImage").GetString());
         Assert.Equal(15000, ads[0].GetProperty("operation").GetInt32());
+        Assert.Equal(("Clear", "Single", AdType.FreeAd), _app.Db(db => db.Ads.Where(c => c.Id == id).Select(c => new { c.DocStatus, c.DocType, c.AdType }).AsEnumerable().Select(c => (c.DocStatus, c.DocType, c.AdType)).Single()));
         Assert.Equal(2, (await AppFactory.Json(await client.GetAsync($"api/AdsManagement/GetAd?id={id}"))).GetProperty("images").GetArrayLength());
         Assert.Equal(HttpStatusCode.NotFound, (await (await SignedIn()).GetAsync($"api/AdsManagement/GetAd?id={id}")).StatusCode);
     }
@@ -138,6 +131,7 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
         await Post(client, "api/Orders/AddToCart?productId=1&count=2");
         await Post(client, "api/Orders/AddToCart?productId=2");
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/Orders/AddToCart?productId=99", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("api/Orders/AddToCart?productId=1&count=0", null)).StatusCode);
         var cart = await AppFactory.Json(await client.GetAsync("api/Orders/GetUserActiveCart"));
         var items = cart.GetProperty("orderItems").EnumerateArray().Select(c => c.GetProperty("id").GetInt32()).ToArray();
         Assert.Equal(new[] { 2, 1 }, cart.GetProperty("orderItems").EnumerateArray().Select(c => c.GetProperty("count").GetInt32()));
@@ -190,15 +184,18 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
     public async Task Selling_a_car_gives_points_an_order_and_a_payment_token()
     {
         var client = await SignedIn();
-        Assert.True((await Post(client, "api/RequestForCar/RequestSellCar",
-            new { fullName = "Mina Seller", phoneNumber = "09120000002", cityId = 2, modelId = 2, modelDiversityId = 2, operationCount = 40000, sellPackageId = 1 }))
-            .GetProperty("isSuccess").GetBoolean());
+        var result = await Post(client, "api/RequestForCar/RequestSellCar",
+            new { fullName = "Mina Seller", phoneNumber = "09120000002", cityId = 2, modelId = 2, modelDiversityId = 2, operationCount = 40000, sellPackageId = 1 });
         var userId = await UserId(client);
         var request = _app.Db(db => db.RequestsForSellCar.Single(c => c.FullName == "Mina Seller"));
         Assert.Equal(userId, request.UserId);
         var order = _app.Db(db => db.UserOrders.Single(c => c.UserId == userId));
         Assert.Equal((OrderType.UseForSellCar, 800_000L, request.Id), (order.OrderType, order.Price, order.RelatedId));
         Assert.Equal(10, _app.Db(db => db.Users.Single(c => c.Id == userId).Point));
-        Assert.Contains($": order {order.Id}, amount 800000, callback /", File.ReadAllText(StandInsFactory.LogFile));
+        var link = result.GetProperty("data").GetProperty("getWayUrl").GetString();
+        Assert.Contains($"payment token {link.Split('/').Last()}: order {order.Id}, amount 800000, callback /", File.ReadAllText(StandInsFactory.LogFile));
+
+        await Post(client, "api/Orders/AddToCart?productId=1");
+        Assert.Empty(_app.Db(db => db.OrderItems.Where(c => c.OrderId == order.Id).ToList()));
     }
 }

@@ -14,6 +14,8 @@ public class Car
     public string CarTypeName { get; set; }
     public string BodyTypeEnglish { get; set; }
     public long Price { get; set; }
+    public DefType DefType { get; set; }
+    public int Year { get; set; }
 }
 
 public enum DefType

@@ -43,9 +43,9 @@ namespace RalroVan.Application.Services.SmSSender
                     op = "pattern",
                     user = "panel_user",
                     pass = "YOUR_SMS_PASSWORD",
-                    fromNum = "YOUR_PATTERN_CODE",
-                    toNum = "+983000000000",
-                    patternCode = phone,
+                    fromNum = "+983000000000",
+                    toNum = phone,
+                    patternCode = "YOUR_PATTERN_CODE",
                     inputData = new object[]
                        {
                            new {varName = text}

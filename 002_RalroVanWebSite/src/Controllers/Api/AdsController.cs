@@ -86,7 +86,7 @@ public class AdsController : ControllerBase
                 query=query.OrderByDescending(c=>c.CreatedDate).AsQueryable();
                 break;
             case SortType.LastTimeAdded:
-                query=query.OrderBy(c=>c.CreatedDate).AsQueryable();
+                query=query.OrderByDescending(c=>c.CreatedDate).AsQueryable();
                 break;
             case SortType.TheCheapest:
                 query=query.OrderBy(c=>c.Price).AsQueryable();

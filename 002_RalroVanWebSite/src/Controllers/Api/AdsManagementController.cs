@@ -244,7 +244,7 @@ namespace RalroVan.WebSite.Controllers.Api
                     {
                         Title = request.Title,
                         AdCategoryId = request.AdCategoryId,
-                        AdType = AdType.PaidAd,
+                        AdType = AdType.FreeAd,
                         AdStatus = AdStatus.AwaitingPayment,
                         CityId = request.CityId,
                         Color = request.Color,
@@ -257,6 +257,8 @@ namespace RalroVan.WebSite.Controllers.Api
                         Price = request.Price,
                         YearOfConstructionId = request.YearOfConstruction,
                         Operation = request.operation,
+                        DocStatus = request.DocStatus,
+                        DocType = request.DocType,
                         UserAppId = Common.Utils.GetUserId(User)
                     };
                     

@@ -35,7 +35,11 @@ namespace RalroVan.WebSite.Controllers.Api
                 var rp = EscapeComponent(request.Replacedparts);
                 var result1 = web.Load("https://www.hamrah-mechanic.com/carprice/" + EscapeComponent(request.Brand) + "/" + EscapeComponent(request.Model) + "/" + EscapeComponent(request.Year) + "/" + EscapeComponent(request.TypeId) + "/?bodycondition=" + bc + "&clr=ColorWhite" + "&replacedparts=" + rp + "&kilometer=" + EscapeComponent(request.Kilometer));
 
-                var currentPrice = result1.DocumentNode.SelectSingleNode("//span[@class='carprice-info_car-info__price-number__LW3Uc']").InnerText;
+                var currentPrice = result1.DocumentNode.SelectSingleNode("//span[@class='carprice-info_car-info__price-number__LW3Uc']")?.InnerText;
+                if (currentPrice == null)
+                {
+                    return NotFound();
+                }
 
                 var maxprice = result1.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").First().InnerText;
                 var minprice = result1.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").Last().InnerText;

@@ -129,7 +129,11 @@ namespace RalroVan.WebSite.Controllers.Api
             }
             if (defType != null)
             {
-                res = res.Where(c => c.CarTypeName == type);
+                res = res.Where(c => c.DefType == defType);
+            }
+            if (year != 0)
+            {
+                res = res.Where(c => c.Year == year);
             }
             var result = await res.ToListAsync();
             return Ok(result);

@@ -43,6 +43,11 @@ namespace RalroVan.WebSite.Controllers.Api
         [HttpPost]
         public async Task<IActionResult> AddToCart(int productId, int count = 1)
         {
+            if (count < 1)
+            {
+                return BadRequest(new ResultDto() { Message = "مقدار ورودی نباید کمتر از 1 باشد", IsSuccess = false });
+            }
+
             var product = await _context.Products.FindAsync(productId);
             if (product == null)
             {
@@ -156,7 +161,7 @@ namespace RalroVan.WebSite.Controllers.Api
         {
             var userId = Utils.GetUserId(User);
             var res = await _context.UserOrders.Include(c => c.OrderItems)
-                .FirstOrDefaultAsync(c => c.IsFinally == false && c.UserId == userId);
+                .FirstOrDefaultAsync(c => c.IsFinally == false && c.UserId == userId && c.OrderType == OrderType.Product);
             return res;
         }
 

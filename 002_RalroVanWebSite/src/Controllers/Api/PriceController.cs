@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using HtmlAgilityPack;
@@ -31,6 +32,7 @@ public class PriceController : ControllerBase
         return Ok(model);
     }
     [HttpGet("/rm-cache")]
+    [Authorize(AuthenticationSchemes = "Bearer")]
     public IActionResult RemovePrice()
     {
         var items = _context.CarPriceItems.ToList();

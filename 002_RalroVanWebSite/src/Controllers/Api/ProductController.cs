@@ -36,7 +36,7 @@ namespace RalroVan.WebSite.Controllers.Api
             }
             if (!string.IsNullOrEmpty(categorySlug))
             {
-                q = q.Where(c => c.Name.Contains(categorySlug));
+                q = q.Where(c => c.Category.Slug == categorySlug);
 
             }
             var products = await q.ToListAsync();

@@ -113,7 +113,16 @@ namespace RalroVan.WebSite.Controllers.Api
 
                 var price = CalculatePrice(car.Price);
                 var payment = await SetRequestOrder(OrderType.UseForSellCar, price, sellRequest.Id, "/");
-                return Ok(new ResultDto() { Message = "عملیات با موفقیت انجام شد", IsSuccess = true });
+                return Ok(new ResultDto<CarRequestResponse>()
+                {
+                    Message = "عملیات با موفقیت انجام شد",
+                    IsSuccess = true,
+                    Data = new CarRequestResponse()
+                    {
+                        Price = price,
+                        GetWayUrl = $"https://nextpay.org/nx/gateway/payment/{payment.trans_id}"
+                    }
+                });
             }
             return Ok(new ResultDto() { Message = "Error Happend", IsSuccess = false });
         }

@@ -63,6 +63,7 @@ public class AwardsController : Controller
             }
             catch
             {
+                ModelState.AddModelError(string.Empty, "The award was not saved.");
                 return View(model);
             }
         }
@@ -123,7 +124,8 @@ public class AwardsController : Controller
             }
             catch
             {
-                return View();
+                ModelState.AddModelError(string.Empty, "The award was not saved.");
+                return View(model);
             }
         }
 

@@ -151,6 +151,10 @@ namespace RalroVan.WebSite.Areas.AdminCP.Controllers
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
             var cooperationRequest = await _context.CooperationRequests.FindAsync(id);
+            if (cooperationRequest == null)
+            {
+                return NotFound();
+            }
             _context.CooperationRequests.Remove(cooperationRequest);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

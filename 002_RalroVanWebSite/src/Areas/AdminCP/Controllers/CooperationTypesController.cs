@@ -137,6 +137,10 @@ namespace RalroVan.WebSite.Areas.AdminCP.Controllers
         public async Task<IActionResult> DeleteConfirmed(int id)
         {
             var cooperationType = await _context.CooperationTypes.FindAsync(id);
+            if (cooperationType == null)
+            {
+                return NotFound();
+            }
             _context.CooperationTypes.Remove(cooperationType);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));
