@@ -85,7 +85,8 @@ public class SignedInApiTests : IClassFixture<SignedInApiTests.Data>
         var ads = await AppFactory.Json(await client.GetAsync("api/AdsManagement/GetAds"));
         Assert.Equal("http://localhost/Media/Ads/default.png", ads.EnumerateArray().Single().GetProperty("featureImage").GetString());
         Assert.Equal(15000, ads[0].GetProperty("operation").GetInt32());
-        Assert.Equal(("Clear", "Single", AdType.FreeAd), _app.Db(db => db.Ads.Where(c => c.Id == id).Select(c => new { c.DocStatus, c.DocType, c.AdType }).AsEnumerable().Select(c => (c.DocStatus, c.DocType, c.AdType)).Single()));
+        var ad = _app.Db(db => db.Ads.Single(c => c.Id == id));
+        Assert.Equal(("Clear", "Single", AdType.FreeAd), (ad.DocStatus, ad.DocType, ad.AdType));
         Assert.Equal(2, (await AppFactory.Json(await client.GetAsync($"api/AdsManagement/GetAd?id={id}"))).GetProperty("images").GetArrayLength());
         Assert.Equal(HttpStatusCode.NotFound, (await (await SignedIn()).GetAsync($"api/AdsManagement/GetAd?id={id}")).StatusCode);
     }
