@@ -10,8 +10,8 @@ public interface ISaveFileService
     /// when given, and returns the new name.
     /// </summary>
     string UploadFile(SaveFileServiceRequest request);
-    void DeleteFIle(string fileName, string folderName);
-    void DeleteFIle(List<string> fileNames, string folderName);
+    void DeleteFile(string fileName, string folderName);
+    void DeleteFile(List<string> fileNames, string folderName);
 }
 
 public class SaveFileServiceRequest
@@ -42,19 +42,19 @@ public class SaveFileService : ISaveFileService
 
         if (!string.IsNullOrEmpty(request.OldFileName))
         {
-            DeleteFIle(request.OldFileName, request.FolderName);
+            DeleteFile(request.OldFileName, request.FolderName);
         }
 
         return fileName;
     }
 
-    public void DeleteFIle(string fileName, string folderName)
+    public void DeleteFile(string fileName, string folderName)
     {
         File.Delete(Path.Combine(_environment.WebRootPath, "Media", folderName, fileName));
     }
 
-    public void DeleteFIle(List<string> fileNames, string folderName)
+    public void DeleteFile(List<string> fileNames, string folderName)
     {
-        fileNames.ForEach(name => DeleteFIle(name, folderName));
+        fileNames.ForEach(name => DeleteFile(name, folderName));
     }
 }

@@ -325,7 +325,7 @@ namespace RalroVan.WebSite.Controllers.Api
 
             var images = _context.AdImages.Where(c => c.AdId == ad.Id).ToList();
 
-            _saveFileService.DeleteFIle(images.Select(c => c.ImageName).ToList(), "Ads");
+            _saveFileService.DeleteFile(images.Select(c => c.ImageName).ToList(), "Ads");
             _context.AdImages.RemoveRange(images);
 
             _context.Ads.Remove(ad);
@@ -353,7 +353,7 @@ namespace RalroVan.WebSite.Controllers.Api
                 });
             }
 
-            _saveFileService.DeleteFIle(ad.ImageName, "Ads");
+            _saveFileService.DeleteFile(ad.ImageName, "Ads");
             _context.AdImages.Remove(ad);
             await _context.SaveChangesAsync();
             return Ok(new ResultDto()
