@@ -37,7 +37,7 @@ public class AdsController : ControllerBase
     {
         // Only approved ads are listed, and images and city are included for the mapping below.
         var query = _context.Ads.Include(c=>c.YearOfConstruction).Include(c=>c.Images).Include(c=>c.City)
-            .Where(c=>c.AdStatus == AdStatus.Approved).AsQueryable();
+            .Where(c=>c.AdStatus == AdStatus.Approved);
 
         if (!string.IsNullOrEmpty(request.Query))
         {
@@ -55,44 +55,35 @@ public class AdsController : ControllerBase
 
         if (request.MaxPrice != null)
         {
-            if (request.MaxPrice != null)
-            {
-                // The range filter applies only when MaxPrice is set; a missing MinPrice counts as 0.
-                query = query.Where(c => c.Price >=(request.MinPrice ?? 0) && c.Price <=request.MaxPrice);
-            }
+            // The range filter applies only when MaxPrice is set; a missing MinPrice counts as 0.
+            query = query.Where(c => c.Price >=(request.MinPrice ?? 0) && c.Price <=request.MaxPrice);
         }
         if (request.MaxOperation != null)
         {
-            if (request.MaxOperation != null)
-            {
-                query = query.Where(c => c.Operation >= (request.MinOperation ?? 0) && c.Operation <=request.MaxOperation);
-            }
+            query = query.Where(c => c.Operation >= (request.MinOperation ?? 0) && c.Operation <=request.MaxOperation);
         }
         if (request.MaxYearOfCarProduction != null)
         {
-            if (request.MaxYearOfCarProduction != null)
-            {
-                // Year filtering reads CarYear through the YearOfConstruction navigation, which is
-                // included above.
-                query = query.Where(c => c.YearOfConstruction.CarYear >= (request.MinYearOfCarProduction ?? 0) &&
-                                         c.YearOfConstruction.CarYear <= request.MaxYearOfCarProduction);
-            }
+            // Year filtering reads CarYear through the YearOfConstruction navigation, which is
+            // included above.
+            query = query.Where(c => c.YearOfConstruction.CarYear >= (request.MinYearOfCarProduction ?? 0) &&
+                                     c.YearOfConstruction.CarYear <= request.MaxYearOfCarProduction);
         }
 
         // When Sort matches none of these cases, the order is left to the database.
         switch (request.Sort)
         {
             case SortType.LastTimeUpdate:
-                query=query.OrderByDescending(c=>c.CreatedDate).AsQueryable();
+                query=query.OrderByDescending(c=>c.CreatedDate);
                 break;
             case SortType.LastTimeAdded:
-                query=query.OrderByDescending(c=>c.CreatedDate).AsQueryable();
+                query=query.OrderByDescending(c=>c.CreatedDate);
                 break;
             case SortType.TheCheapest:
-                query=query.OrderBy(c=>c.Price).AsQueryable();
+                query=query.OrderBy(c=>c.Price);
                 break;
             case SortType.TheMostExpensive:
-                query=query.OrderByDescending(c=>c.Price).AsQueryable();
+                query=query.OrderByDescending(c=>c.Price);
                 break;
         }
         
@@ -183,6 +174,6 @@ public class AdsController : ControllerBase
             return $"{Request.Scheme}://{Request.Host}/Media/Ads/" + image.ImageName;
         }
 
-        return $"{Request.Scheme}://{Request.Host}/Media/Ads/"+ "default.png";
+        return $"{Request.Scheme}://{Request.Host}/Media/Ads/default.png";
     }
 }
