@@ -31,28 +31,26 @@ namespace RalroVan.WebSite.Controllers.Api
                     UseCookies = true
 
                 };
-                var bc = EscapeComponent(request.Bodycondition);
-                var rp = EscapeComponent(request.Replacedparts);
-                var result1 = web.Load("https://www.hamrah-mechanic.com/carprice/" + EscapeComponent(request.Brand) + "/" + EscapeComponent(request.Model) + "/" + EscapeComponent(request.Year) + "/" + EscapeComponent(request.TypeId) + "/?bodycondition=" + bc + "&clr=ColorWhite" + "&replacedparts=" + rp + "&kilometer=" + EscapeComponent(request.Kilometer));
+                var document = web.Load("https://www.hamrah-mechanic.com/carprice/" + EscapeComponent(request.Brand) + "/" + EscapeComponent(request.Model) + "/" + EscapeComponent(request.Year) + "/" + EscapeComponent(request.TypeId) + "/?bodycondition=" + EscapeComponent(request.Bodycondition) + "&clr=ColorWhite" + "&replacedparts=" + EscapeComponent(request.Replacedparts) + "&kilometer=" + EscapeComponent(request.Kilometer));
 
-                var currentPrice = result1.DocumentNode.SelectSingleNode("//span[@class='carprice-info_car-info__price-number__LW3Uc']")?.InnerText;
+                var currentPrice = document.DocumentNode.SelectSingleNode("//span[@class='carprice-info_car-info__price-number__LW3Uc']")?.InnerText;
                 if (currentPrice == null)
                 {
                     return NotFound();
                 }
 
-                var maxprice = result1.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").First().InnerText;
-                var minprice = result1.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").Last().InnerText;
+                var maxPrice = document.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").First().InnerText;
+                var minPrice = document.DocumentNode.SelectNodes("//strong[@class='carprice-info_price__number__F1wHU']").Last().InnerText;
 
                 // سایر قیمت ها
-                var otherPrice = result1.DocumentNode.SelectSingleNode("//table[@class='priceList_table__ThTF6']").ChildNodes;
+                var otherPrice = document.DocumentNode.SelectSingleNode("//table[@class='priceList_table__ThTF6']").ChildNodes;
                 var otherPrices = otherPrice.First().ChildNodes;
 
                 var objectResult = new CalculateCarPriceViewModel()
                 {
                     CurrentPrice = currentPrice,
-                    MaxPrice = maxprice,
-                    MinPrice = minprice,
+                    MaxPrice = maxPrice,
+                    MinPrice = minPrice,
                     AnotherTypesList = new List<AnotherTypes>()
                 };
 

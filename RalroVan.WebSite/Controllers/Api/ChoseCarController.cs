@@ -34,8 +34,7 @@ namespace RalroVan.WebSite.Controllers.Api
         [ResponseCache(Duration = 1500)]
         public async Task<IActionResult> Manufacturers()
         {
-            List<Manufacturer> res;
-            res = await _context.Manufacturers.ToListAsync();
+            var res = await _context.Manufacturers.ToListAsync();
             return Ok(res);
         }
 

@@ -28,7 +28,7 @@ namespace RalroVan.WebSite.Controllers.Api
 
         #endregion Ctor
 
-        #region Methude
+        #region Methode
         [HttpGet]
         public IActionResult GetCooperationType()
         {

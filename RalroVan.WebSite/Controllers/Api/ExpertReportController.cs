@@ -60,8 +60,7 @@ namespace RalroVan.WebSite.Controllers.Api
         }
         private async Task<UserApp> GetCurrentUser()
         {
-            var userApp = await _userManager.FindByNameAsync(User.Claims.First().Value);
-            return userApp;
+            return await _userManager.FindByNameAsync(User.Claims.First().Value);
         }
 
         #endregion

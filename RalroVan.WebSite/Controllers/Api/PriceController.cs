@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using HtmlAgilityPack;
-using System.Reflection.Metadata;
 using RalroVan.Domain.Entities.CarPrice;
 using RalroVan.Application.Interfaces.Context;
 using RalroVan.Common;
@@ -15,7 +14,7 @@ namespace RalroVan.WebSite.Controllers.Api;
 [ApiExplorerSettings(IgnoreApi = false)]
 public class PriceController : ControllerBase
 {
-    private static DateTime _creaDateTime = new DateTime();
+    private static DateTime _createdDateTime = new DateTime();
     private static readonly List<CarPrice> _carPrices = new List<CarPrice>();
     private readonly IDataBaseContext _context;
     public PriceController(IDataBaseContext context)
@@ -59,11 +58,11 @@ public class PriceController : ControllerBase
         {
 
             var title = Utils.FixPersianTextFromWeb(item.ChildNodes[1].ChildNodes[1].ChildNodes[1].InnerText);
-            var ClassIcon = item.ChildNodes[1].ChildNodes[3].ChildNodes[1].GetAttributeValue("class", "");
+            var classIcon = item.ChildNodes[1].ChildNodes[3].ChildNodes[1].GetAttributeValue("class", "");
             var model = new CarPrice
             {
                 Title = title,
-                IconName = ClassIcon,
+                IconName = classIcon,
             };
             await _context.CarPrices.AddAsync(model);
             await _context.SaveChangesAsync();
@@ -95,7 +94,7 @@ public class PriceController : ControllerBase
             await _context.SaveChangesAsync();
             _carPrices.Add(model);
         }
-        _creaDateTime = DateTime.Now;
+        _createdDateTime = DateTime.Now;
 
         return Ok("all data set");
     }
